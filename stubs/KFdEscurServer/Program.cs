@@ -10,7 +10,6 @@ using KFdEscurBD.ServiceReference;
 
 namespace KFdEscurServer
 {
-    [ServiceKnownType(typeof(object[]))]
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class KFdEscurService : IKFdEscurWCF
     {
