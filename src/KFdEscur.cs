@@ -69,10 +69,8 @@ namespace KFdEscurBD
       void InicializaServer()
       {
         Set_Appserver(g_valueA, g_valueB);
-        // A login result of 1 means the server rejected the credentials. The server's text is
-        // raised to the COM caller. A connection or timeout error during this login returns 0 (see
-        // ProgramLogin), so no exception is raised here and the caller goes on to its single
-        // retry.
+        // A login result of 1 means the server rejected the credentials or could not be reached
+        // (see ProgramLogin). The error text is raised to the COM caller.
         if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
         {
           throw new COMException(g_Txterror);
@@ -86,8 +84,12 @@ namespace KFdEscurBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Replaces the channel the bridge uses. Later calls and reconnects all use this
-            // channel.
+            // Replaces the channel the bridge uses, releasing the previous one. Later calls and
+            // reconnects all use this channel.
+            if (com != null)
+            {
+              ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IKFdEscurWCF>(valueA,valueB).Channel;
         }
         #endregion
@@ -406,18 +408,17 @@ namespace KFdEscurBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                // A connection loss or timeout is not raised. The method returns 0, with
-                // p_data_out set to 0 and the error text in p_txtError. Callers must check
-                // p_txtError, because 0 is also the success code.
+                // A connection loss or timeout is not raised. The method returns the error code 1,
+                // with p_data_out set to 0 and the error text in p_txtError.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

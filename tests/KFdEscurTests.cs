@@ -127,13 +127,14 @@ public class KFdEscurTests : IClassFixture<Server>
     public void ProgramLoginReportsALostServerInItsErrorText()
     {
         KFdEscur bridge = new KFdEscur();
+        object dataOut;
+        string error;
         using (Server gone = new Server(Server.FreePort(), "ana"))
         {
             bridge.Set_Appserver("localhost", gone.Port);
+            Assert.Equal(0, bridge.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
         }
-        object dataOut;
-        string error;
-        Assert.Equal(0, bridge.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
+        Assert.Equal(1, bridge.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
         Assert.NotEmpty(error);
     }
 }
@@ -157,6 +158,8 @@ public class ReconnectTests
             Assert.Equal(0, bridge.EjecutarSQL(new object[] { "select 2" }, out dataOut, out error));
             Assert.Equal(new object[] { "select 2" }, dataOut);
             Assert.True(server.WaitFor("ProgramLogin([ana])"));
+            bridge.Set_Appserver("localhost", port);
+            Assert.True(server.WaitFor("Session ended"));
         }
         using (new Server(port, "luis"))
         {

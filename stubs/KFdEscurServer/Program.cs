@@ -11,7 +11,7 @@ using KFdEscurBD.ServiceReference;
 namespace KFdEscurServer
 {
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
-    public class KFdEscurService : IKFdEscurWCF
+    public class KFdEscurService : IKFdEscurWCF, IDisposable
     {
         static readonly object store = new object();
         static readonly Dictionary<string, List<object>> items = new Dictionary<string, List<object>>();
@@ -42,6 +42,11 @@ namespace KFdEscurServer
             pDataOUT = loggedIn ? new object[] { user } : new object[0];
             pStError = loggedIn ? "" : "The user '" + user + "' is not valid";
             return loggedIn ? 0 : 1;
+        }
+
+        public void Dispose()
+        {
+            Console.WriteLine("Session ended");
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
