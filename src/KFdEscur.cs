@@ -19,7 +19,7 @@ namespace KFdEscurBD
     public interface IKFdEscur
     {
         //Interfaz Entre Cliente y Servidor (AppServer)
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         //Interfaz Entre cliente y servidor
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
@@ -55,8 +55,8 @@ namespace KFdEscurBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
         #endregion
 
       #region ReconectarServidor
@@ -68,7 +68,7 @@ namespace KFdEscurBD
       /// </summary>
       void InicializaServer()
       {
-        Set_Appserver(g_valueA, g_valueB);
+        Set_Appserver(g_host, g_port);
         // A login result of 1 means the server rejected the credentials or could not be reached
         // (see ProgramLogin). The error text is raised to the COM caller.
         if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -79,10 +79,10 @@ namespace KFdEscurBD
       #endregion
 
       #region Interfaz Entre Cliente y Servidor AppSever
-      public void Set_Appserver(string valueA, string valueB)
+      public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
             // Replaces the channel the bridge uses, releasing the previous one. Later calls and
             // reconnects all use this channel.
@@ -90,7 +90,7 @@ namespace KFdEscurBD
             {
               ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<IKFdEscurWCF>(valueA,valueB).Channel;
+            com = new ServiceWrapper<IKFdEscurWCF>(host,port).Channel;
         }
         #endregion
 
