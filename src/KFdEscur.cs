@@ -575,8 +575,7 @@ namespace KFdEscurBD
           {
             // pDataIN must be an object[]. The call is not retried after a connection loss.
             object[] inputArray = ((object[])(pDataIN));
-            int retorno = com.GenerarRMT(inputArray);
-            return retorno;
+            return com.GenerarRMT(inputArray);
           }
           catch (System.ServiceModel.FaultException ex)
           {
